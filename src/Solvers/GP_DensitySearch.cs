@@ -144,7 +144,7 @@ namespace Galapagos.Solvers
         #region internal methods
         double[] FindIsolatedCoordinate_NN(int searchDepth)
          {
-            double largest_distance = 0.0;
+            double largest_distance = double.MaxValue;
             double[] best_coordinate = null;
 
             for (int i = 0; i < searchDepth; i++)
@@ -158,7 +158,7 @@ namespace Galapagos.Solvers
                     if (newDistance > closest_neighbour) closest_neighbour = newDistance;
                 }
 
-                if (closest_neighbour >= largest_distance)
+                if (closest_neighbour <= largest_distance)
                 {
                     largest_distance = closest_neighbour;
                     best_coordinate = rand_coordinate;
@@ -169,7 +169,7 @@ namespace Galapagos.Solvers
         }
         double[] FindIsolatedCoordinate_AL(int searchDepth)
         {
-            double largest_distance = 0.0;
+            double largest_distance = double.MaxValue;
             double[] best_coordinate = null;
 
             for (int i = 0; i < searchDepth; i++)
@@ -182,7 +182,7 @@ namespace Galapagos.Solvers
                     total_distance += Distance(rand_coordinate, m_space[j]);
                 }
 
-                if (total_distance >= largest_distance)
+                if (total_distance <= largest_distance)
                 {
                     largest_distance = total_distance;
                     best_coordinate = rand_coordinate;

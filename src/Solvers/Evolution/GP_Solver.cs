@@ -100,6 +100,11 @@ namespace Galapagos.Solvers.Evolution
             if (founder_population == null) { throw new GP_Exception("GP_EvolutionarySolver.Evolve() cannot be called without a founder population."); }
             if (founder_population.Count == 0) { throw new GP_Exception("GP_EvolutionarySolver.Evolve() cannot be called with an empty founder population."); }
 
+            founder_population.GenomeSolved += PopulationGenomeSolved;
+            GP_ComputationResult result = founder_population.ComputeFitness(FitnessDelegate, AbortDelegate, Settings);
+            founder_population.GenomeSolved -= PopulationGenomeSolved;
+            if (result == GP_ComputationResult.abort) { return GP_SolverInstruction.abort; }
+
             GP_Population new_generation = CreateNextGeneration(founder_population, Settings.GA_InitialSize);
 
             // If a noise factor is present - we should use it:
@@ -141,8 +146,9 @@ namespace Galapagos.Solvers.Evolution
             }
 
             new_generation.GenomeSolved += PopulationGenomeSolved;
-            new_generation.ComputeFitness(FitnessDelegate, AbortDelegate, Settings);
+            result = new_generation.ComputeFitness(FitnessDelegate, AbortDelegate, Settings);
             new_generation.GenomeSolved -= PopulationGenomeSolved;
+            if (result == GP_ComputationResult.abort) { return GP_SolverInstruction.abort; }
 
             new_generation.HarvestFittest(founder_population, Settings.GA_MaintainPercentage);
 
