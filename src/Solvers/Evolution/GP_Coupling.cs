@@ -110,8 +110,8 @@ namespace Galapagos.Solvers.Evolution
       if (population.Count <= 2) return CreateCouples_Isotropic(population, inbreeding, amount);
 
       // Find the size of the
-      // population that does not get eliminated.
-      int included = Convert.ToInt32(population.Count * InclusionFactor);
+      // population that gets eliminated.
+      int included = Convert.ToInt32(population.Count * 0.01 * (100 - InclusionFactor));
       included = Math.Min(included, population.Count - 2);
       included = Math.Max(included, 0);
 
