@@ -33,7 +33,7 @@ namespace Galapagos.Tests
             control.SetBounds(0, 0, width, height);
             form.Controls.Add(control);
             form.Show();
-            XInput.Click(control.PointToScreen(new Point(width - 1, height - 1)), 2);
+            XInput.Move(control.PointToScreen(new Point(width - 1, height - 1)));
             return control;
         }
 
@@ -188,23 +188,35 @@ namespace Galapagos.Tests
         [Fact]
         public void BannerShowsItsBuildAndClosesByClickEscapeAndTimer()
         {
+            string text = null;
+            Size image = Size.Empty;
             var timer = new System.Windows.Forms.Timer { Interval = 300 };
             timer.Tick += (sender, e) =>
             {
                 timer.Stop();
                 GP_Banner shown = Application.OpenForms.OfType<GP_Banner>().Single();
-                Assert.Equal("Build 0.2.0448 (August 21st, 2011)", shown.Controls[0].Text);
-                Assert.Equal(new Size(500, 200), shown.BackgroundImage.Size);
-                XInput.Click(shown.PointToScreen(new Point(250, 150)));
+                text = shown.Controls[0].Text;
+                image = shown.BackgroundImage.Size;
+                // The dialog's own message loop delivers the key.
+                XInput.Move(shown.PointToScreen(new Point(250, 150)));
+                XInput.Type(XInput.Escape);
             };
+            bool stuck = false;
+            var fallback = new System.Windows.Forms.Timer { Interval = 5000 };
+            fallback.Tick += (sender, e) => { fallback.Stop(); stuck = true; Application.OpenForms.OfType<GP_Banner>().Single().Close(); };
             timer.Start();
+            fallback.Start();
             GP_Galapagos.DisplayBanner();
-            Assert.Empty(Application.OpenForms.OfType<GP_Banner>());
+            fallback.Stop();
+            Assert.False(stuck, "Escape did not close the banner");
+            Assert.Equal("Build 0.2.0448 (August 21st, 2011)", text);
+            Assert.Equal(new Size(500, 200), image);
 
             GP_Banner.ShowBanner();
             GP_Banner banner = Application.OpenForms.OfType<GP_Banner>().Single();
-            XInput.Click(banner.PointToScreen(new Point(250, 150)), 2);
-            XInput.Keys(XInput.Escape);
+            XInput.Move(banner.PointToScreen(new Point(250, 150)));
+            Assert.False(banner.IsDisposed);
+            XInput.Click(banner.PointToScreen(new Point(250, 150)));
             Assert.True(banner.IsDisposed);
 
             GP_Banner.ShowBanner(100);

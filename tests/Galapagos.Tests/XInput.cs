@@ -21,6 +21,14 @@ namespace Galapagos.Tests
 
         public const int Control = 0xffe3, Shift = 0xffe1, Escape = 0xff1b, Left = 0xff51, Up = 0xff52, Right = 0xff53, Down = 0xff54;
 
+        /// <summary>Presses and releases one key, leaving its delivery to the running message loop.</summary>
+        public static void Type(int keysym)
+        {
+            XTestFakeKeyEvent(display, XKeysymToKeycode(display, (IntPtr)keysym), true, 0);
+            XTestFakeKeyEvent(display, XKeysymToKeycode(display, (IntPtr)keysym), false, 0);
+            XFlush(display);
+        }
+
         /// <summary>Presses the keys in order, then releases them in reverse.</summary>
         public static void Keys(params int[] keysyms)
         {
@@ -30,10 +38,17 @@ namespace Galapagos.Tests
             Pump();
         }
 
+        /// <summary>Moves the pointer to a screen point; keys go to the window under it.</summary>
+        public static void Move(System.Drawing.Point screen)
+        {
+            XTestFakeMotionEvent(display, -1, screen.X, screen.Y, 0);
+            Pump();
+        }
+
         /// <summary>Clicks a mouse button (1 left, 3 right) at a screen point, holding the given keys.</summary>
         public static void Click(System.Drawing.Point screen, uint button = 1, params int[] held)
         {
-            XTestFakeMotionEvent(display, -1, screen.X, screen.Y, 0);
+            Move(screen);
             foreach (int k in held) XTestFakeKeyEvent(display, XKeysymToKeycode(display, (IntPtr)k), true, 0);
             XTestFakeButtonEvent(display, button, true, 0);
             XTestFakeButtonEvent(display, button, false, 0);
