@@ -128,6 +128,9 @@ namespace Galapagos.Solvers
             genome.FitnessInternal = genome.Fitness;
         }
 
+        /// <summary>
+        /// True once a fitness reaches the FitnessThreshold; never when no threshold is set.
+        /// </summary>
         public bool IsFitnessGoodEnough(double fitness)
         {
             if (double.IsNaN(m_threshold)) return false;

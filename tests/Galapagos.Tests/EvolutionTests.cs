@@ -40,6 +40,25 @@ namespace Galapagos.Tests
         }
 
         [Fact]
+        public void EvolveWithEveryCouplingAndCoalescenceImproves()
+        {
+            GP_Galapagos.SetSeed(2);
+            var settings = new GP_SolverSettings();
+            foreach (GP_CouplingAlgorithm algorithm in Enum.GetValues(typeof(GP_CouplingAlgorithm)))
+                settings.GA_Coupling.Add(new GP_Coupling(algorithm, 2, 25));
+            foreach (GP_CoalescenceAlgorithm algorithm in Enum.GetValues(typeof(GP_CoalescenceAlgorithm)))
+                settings.GA_Coalescence.Add(new GP_Coalescence(algorithm));
+            settings.GA_Mutations.Add(new GP_Mutation());
+            var solver = Problem.Solver(settings);
+
+            for (int g = 0; g < 10; g++) solver.Evolve();
+
+            GP_PopulationList pops = solver.Species.Populations;
+            Assert.Equal(50, pops.MostRecent.Count);
+            Assert.True(pops.MostRecent.MaximumFitness > pops[0].MaximumFitness + 50);
+        }
+
+        [Fact]
         public void EvolveAnswersCompleteTerminateAbortAndChecksItsInput()
         {
             var settings = GP_SolverSettings.Default;
