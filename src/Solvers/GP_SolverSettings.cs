@@ -50,7 +50,7 @@ namespace Galapagos.Solvers
         public int GA_InitialSize
         {
             get { return m_initial_size; }
-            set { m_initial_size = Math.Max(value, 1); }
+            set { m_initial_size = value; }
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Galapagos.Solvers
         public int GA_FruitlessLimit
         {
             get { return m_fruitless; }
-            set { m_fruitless = Math.Max(value, 1); }
+            set { m_fruitless = value; }
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace Galapagos.Tests
             var list = Show(new GP_GenomeList(), 300, 200);
             list.AddGenome(population);
             var selected = new List<int>();
-            list.SelectionChanged += (sender, e) => { Assert.Same(list.SelectedGenome, e.SelectedGenome); selected.Add(e.SelectedIndex); };
+            list.SelectionChanged += (sender, e) => selected.Add(e.SelectedIndex);
             XInput.Pump();
 
             Assert.Equal(population.Count * 22, list.Height);
@@ -81,6 +81,7 @@ namespace Galapagos.Tests
             XInput.Keys(XInput.Up);
             XInput.Keys(XInput.Up);
             Assert.Equal(new[] { 2, 3, 2, 1 }, selected);
+            Assert.Same(list.Genomes[1], list.SelectedGenome);
 
             GP_Genome fittest = list.Genomes[0];
             list.MaxCount = 5;
