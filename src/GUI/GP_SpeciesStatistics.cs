@@ -478,7 +478,7 @@ namespace Galapagos.GUI
       GraphicsPath path_right2 = new GraphicsPath();
       GraphicsPath path_average = new GraphicsPath();
       {
-        double prev_max = 0.0;
+        double prev_max = m_statistics[0].MaximumFitness;
         List<Point> bumps = new List<Point>();
 
         Point left1_prev = Point.Empty;

@@ -138,8 +138,12 @@ namespace Galapagos.Tests
             statistics.SelectedIndexChanged += (sender, e) => selections.Add(e.SelectedIndex0 + "-" + e.SelectedIndex1);
             XInput.Pump();
 
-            // The placeholder bump is plain green where the maximum fitness rises.
-            Assert.True(Count(Paint(statistics), c => c.R == 0 && c.G == 128 && c.B == 0) > 50, "no bumps");
+            // The placeholder bump is plain green, on every generation whose maximum fitness rises.
+            List<double> maxima = species.Populations.Select(pop => pop.FitnessStatistics.MaximumFitness).ToList();
+            Assert.Equal(Enumerable.Range(1, maxima.Count - 1).Where(i => maxima[i] > maxima[i - 1]), Bumps(statistics));
+            Assert.Equal(new[] { 3, 5 }, Bumps(statistics, 10, 10, 10, 12, 12, 15, 15));
+            Assert.Equal(new[] { 1, 3 }, Bumps(statistics, -10, -5, -5, -2));
+            statistics.SetStatistics(species.Populations.Select(pop => pop.FitnessStatistics).ToList());
 
             XInput.Click(statistics.PointToScreen(new Point(24 + 12, 50)));
             XInput.Click(statistics.PointToScreen(new Point(72 + 12, 50)), 1, XInput.Shift);
@@ -150,6 +154,15 @@ namespace Galapagos.Tests
 
             XInput.Drag(statistics.PointToScreen(new Point(150, 20)), statistics.PointToScreen(new Point(150, 120)), 3);
             Assert.Equal(8.0, statistics.LogScale);
+        }
+
+        /// <summary>Sets one statistics per maximum and returns the generations that carry a bump.</summary>
+        static IEnumerable<int> Bumps(GP_SpeciesStatistics statistics, params double[] maxima)
+        {
+            if (maxima.Length > 0)
+                statistics.SetStatistics(maxima.Select(max => (IGP_FitnessStatistics)new GP_FitnessStatistics { MaximumFitness = max, MinimumFitness = max - 4, AverageFitness = max - 2, FitnessDeviation = 1 }).ToList());
+            Bitmap bitmap = Paint(statistics);
+            return Enumerable.Range(0, bitmap.Width).Where(x => Enumerable.Range(0, bitmap.Height).Any(y => bitmap.GetPixel(x, y).ToArgb() == Color.FromArgb(0, 128, 0).ToArgb())).Select(x => x / 24).Distinct().ToList();
         }
 
         [Fact]
