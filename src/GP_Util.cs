@@ -36,6 +36,7 @@ namespace Galapagos
             {
                 banner.ShowDialog(parent); 
             } 
+            banner.Dispose();
         } 
 
         /// <summary>

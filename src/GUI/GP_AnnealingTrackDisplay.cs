@@ -303,8 +303,8 @@ namespace Galapagos.GUI
                 }
 
                 // Resize curve
-                Array.Resize(ref pointF, index);
-                // Trimmed to index entries and reversed so the points run left to right, which the
+                Array.Resize(ref pointF, index + 1);
+                // Trimmed to the index + 1 written entries and reversed so the points run left to right, which the
                 // fill path and the tag rely on.
                 Array.Reverse(pointF);
 
@@ -365,6 +365,7 @@ namespace Galapagos.GUI
             fillBrush.Dispose();
             lineBrush.Dispose();
             trackPen.Dispose();
+            path.Dispose();
         }
 
         private void PaintAnnealingLines(Graphics graphics, Rectangle grid, PointF[] track)

@@ -121,7 +121,7 @@ namespace Galapagos.GUI
     {
       int height = area_bottom - area_top;
 
-      double g_stp = 1.0 / (global_max - global_min);
+      double g_stp = (global_max > global_min) ? 1.0 / (global_max - global_min) : 0.0;
       double l_min = (local_min - global_min) * g_stp;
       double l_max = (local_max - global_min) * g_stp;
       double l_avg = (local_avg - global_min) * g_stp;

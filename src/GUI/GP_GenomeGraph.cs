@@ -357,17 +357,18 @@ namespace Galapagos.GUI
                 P.LineJoin = LineJoin.Round;
                 P.StartCap = LineCap.Round;
                 P.EndCap = LineCap.Round;
-                this.CreateGraphics();
+                this.CreateGraphics().Dispose();
                 for (int i = Genomes.Count - 1; i >= 0; i--)
                 {
                     GraphicsPath GP = GP_GUI.MultiDimensionalPointGraph(R, Genomes[i]);
                     if (GP == null) continue;
                     if (GP.IsOutlineVisible(e.Location, P))
                     {
-                        P.Dispose(); P = null;
+                        GP.Dispose(); P.Dispose(); P = null;
                         SelectedIndex = i;
                         return;
                     }
+                    GP.Dispose();
                 }
 
                 P.Dispose(); P = null;

@@ -136,6 +136,7 @@ namespace Galapagos.GUI
         {
             m_boxes.Clear();
             m_genomes.Clear();
+            SelectedIndex = -1;
             m_sorted = true;
             this.Invalidate();
             return;

@@ -66,8 +66,9 @@ namespace Galapagos.GUI
         m_psystem.ResetSystem();
       }
 
+      var copy = new List<GP_Genome>(genomes);
       m_genomes.Clear();
-      m_genomes.AddRange(genomes);
+      m_genomes.AddRange(copy);
 
       // Do not attempt to visualise an extraordinary number of genomes.
       // This happens when genomes are disabled and imported from an external source.

@@ -129,17 +129,19 @@ namespace Galapagos.GUI
       idx0 += i;
       idx1 += i;
 
-      if (idx0 < 0)
+      int lo = Math.Min(idx0, idx1);
+      if (lo < 0)
       {
-        idx1 -= idx0;
-        idx0 = 0;
+        idx0 -= lo;
+        idx1 -= lo;
       }
 
       int qq = m_statistics.Count - 1;
-      if (idx1 > qq)
+      int hi = Math.Max(idx0, idx1);
+      if (hi > qq)
       {
-        idx0 -= (idx1 - qq);
-        idx1 = qq;
+        idx0 -= (hi - qq);
+        idx1 -= (hi - qq);
       }
 
       if ((m_sel0 == idx0) && (m_sel1 == idx1))
@@ -270,6 +272,8 @@ namespace Galapagos.GUI
     public void Clear()
     {
       m_statistics = null;
+      SetSelection(-1);
+      Invalidate();
     }
     public void SetSelection(int index)
     {
@@ -556,6 +560,7 @@ namespace Galapagos.GUI
         path_left2.Dispose();
         path_right2.Dispose();
         path_rest.Dispose();
+        path_average.Dispose();
         pen0.Dispose();
         pen1.Dispose();
         brushPopulation.Dispose();
@@ -569,6 +574,7 @@ namespace Galapagos.GUI
           {
             G.DrawImage(image, bumps[i].X - 5, bumps[i].Y, 11, 13);
           }
+          image.Dispose();
         }
       }
     }

@@ -123,7 +123,9 @@ namespace Galapagos.GUI
 			graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
 			graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
 			Rectangle rectangle = FrameRectangle;
-			graphics.DrawImage( TemperatureFrame, rectangle );
+			Image frame = TemperatureFrame;
+			graphics.DrawImage( frame, rectangle );
+			frame.Dispose();
 			graphics.DrawRectangle( Pens.Black, rectangle );
 			rectangle.Inflate( -1, -1 );
 			graphics.DrawRectangle( Pens.White, rectangle );
@@ -162,6 +164,7 @@ namespace Galapagos.GUI
 		{
 			graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 			Rectangle g = GraphRectangle;
+			if (g.Width <= 0 || g.Height <= 0) return;
 			PointF[] gaussian = GaussianGraph( g, 0.3, 0.9 );
 			PointF[] gauchy = GauchyGraph( g, 0.5, 0.9 );
 			// Per column the composite keeps the larger screen Y, that is the lower of the two

@@ -289,8 +289,8 @@ namespace Galapagos.Solvers
             double distance = 0.0;
             for (int i = 0; i < Count; i++)
             {
-                double a = (double)(this[i].Value - this[i].LowerLimit) / (this[i].UpperLimit - this[i].LowerLimit);
-                double b = (double)(other[i].Value - other[i].LowerLimit) / (other[i].UpperLimit - other[i].LowerLimit);
+                double a = this[i].NormalisedValue;
+                double b = other[i].NormalisedValue;
                 double delta = Math.Abs(a - b);
                 distance += (delta * delta);
             }

@@ -122,6 +122,8 @@ namespace Galapagos.Tests
             Assert.Equal(genomes.Count, map.Genomes().Count);
             for (int i = 0; i < 100 && Count(Paint(map), c => c.R > 100 && c.G < 50) == 0; i++) XInput.Pump(50);
             Assert.True(Count(Paint(map), c => c.R > 100 && c.G < 50) > 20, "no genomes laid out");
+            map.DistanceWeight = 0.01;
+            Assert.Equal(genomes.Count, map.Genomes().Count);
 
             map.SetGenomes(Enumerable.Range(0, 1001).Select(i => Problem.Bauplan()));
             Assert.Empty(map.Genomes());
@@ -197,6 +199,10 @@ namespace Galapagos.Tests
 
             Func<Color, bool> green = c => c.G > c.R + 60 && c.G > c.B + 30;
             Assert.True(Count(cold, green) > 10 * Count(hot, green) + 100, "no curves");
+
+            // Too small for the curves, the control still paints its frame.
+            temperature.Height = 20;
+            Paint(temperature);
         }
 
         [Fact]
@@ -250,6 +256,9 @@ namespace Galapagos.Tests
             for (int i = 0; i < 200; i++) system.SolveDistribution(0.1, 0.01);
             GP_Vector[] p = system.Particles;
             Assert.True((p[0] - p[1]).Length * 3 < (p[0] - p[2]).Length);
+            system.SetParticle(2, p[0].X, p[0].Y);
+            system.SolveDistribution(0.1, 0.01);
+            Assert.All(system.Particles, v => Assert.False(double.IsNaN(v.X) || double.IsNaN(v.Y)));
 
             // In the background the result comes back on the control's thread.
             Show(new Panel(), 10, 10);

@@ -114,6 +114,9 @@ namespace Galapagos.Tests
             Assert.True(stats.FitnessDeviation > 0);
             Assert.Contains("Genomes included: 50", stats.FormatStatistics());
             Assert.InRange(last.BioDiversity, 0.001, 1.0);
+            // A deletion may leave a later genome shorter than the first.
+            var mixed = new GP_Population(species) { Problem.Bauplan(), new GP_Genome(new GP_Gene(500, 0, 1000)) };
+            Assert.Equal(0.2, mixed.BioDiversity, 6);
 
             double best = last.MaximumFitness;
             last.RetainFittest(5);

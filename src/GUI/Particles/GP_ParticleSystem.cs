@@ -51,7 +51,7 @@ namespace Galapagos.GUI.Particles
 						double t = 1.0 - (double)k / (double)this.Iterations;
 						// t falls linearly from 1 toward 1/Iterations, shrinking the steps: with
 						// 100 iterations, step 50 uses dampings 0.05 and 0.25.
-						SolveDistribution( pos, con, 0.1 * t, 0.5 * t, Token );
+						lock (pos) SolveDistribution( pos, con, 0.1 * t, 0.5 * t, Token );
 						// refresh
 						if (watch.ElapsedMilliseconds > Refresh)
 						{
@@ -262,6 +262,7 @@ namespace Galapagos.GUI.Particles
 				{
 					GP_Vector dir = pos[j] - pos[k];
 					double len = dir.LengthSquared;
+					if (len == 0.0) continue;
 					if (con[k, j] > 0.0)
 					{
 						// Pulls both particles by 0.5·(1 - con) of their offset: a normalised
@@ -316,7 +317,7 @@ namespace Galapagos.GUI.Particles
 		private void KillThread()
 		{
 			// Does not wait for the worker; it stops at its next check of the cleared state or the
-			// token.
+			// token. Workers on the same positions take turns, one step at a time.
 			m_threadState?.Reset();
 			m_threadState = null;
 		}

@@ -187,7 +187,7 @@ namespace Galapagos.Solvers.Evolution
 
       // There's a 2% chance this will be an outcrossing system,
       // regardless of what inbreeding is set to.
-      if (GP_Galapagos.RandomValue() < 0.02) inbreeding = GP_Galapagos.RandomValue(85, 100);
+      if (GP_Galapagos.RandomValue() < 0.02) inbreeding = -GP_Galapagos.RandomValue(85, 100);
 
       if (population.Count == 0) return GP_Couple.Invalid;
       if (population.Count == 1) return new GP_Couple(population[0], population[0]);

@@ -184,6 +184,7 @@ namespace Galapagos.Solvers.Evolution
 
       for (int i = 0; i < this.Count; i++)
       {
+        if (index >= this[i].Count) continue;
         double val = this[i][index].NormalisedValue;
         if (double.IsNaN(val)) continue;
 
