@@ -304,8 +304,8 @@ namespace Galapagos.GUI
 
                 // Resize curve
                 Array.Resize(ref pointF, index + 1);
-                // Trimmed to the index + 1 written entries and reversed so the points run left to right, which the
-                // fill path and the tag rely on.
+                // Trimmed to the index + 1 written entries and reversed so the points run left to
+                // right, which the fill path and the tag rely on.
                 Array.Reverse(pointF);
 
                 // Save curve
