@@ -235,7 +235,7 @@ namespace Galapagos.GUI
             // Sample counter shared across tracks, starting at -1. Each point's x comes from it,
             // so later-processed tracks continue to the left of earlier ones, and the arctangent
             // packs higher counts more tightly.
-            int capacity = -1;
+            int counter = -1;
             // Tracks are walked from last to first, and the list is reversed at the end to restore
             // history order.
             for (int h = this.History.TrackCount - 1; h >= 0; --h)
@@ -251,7 +251,7 @@ namespace Galapagos.GUI
                 {
                     // Once the shared counter is within five of the cap, every remaining track
                     // becomes a null entry.
-                    if ((capacity > (MaximumPoints - 5)))
+                    if ((counter > (MaximumPoints - 5)))
                     {
                         tracks.Add(null);
                         continue;
@@ -271,7 +271,7 @@ namespace Galapagos.GUI
                     // fh is about 0 at the right edge and grows toward atan20 as the counter nears
                     // 2000; for example, counter 100 gives atan(1)/(pi/2) = 0.5, halfway across
                     // the widened plot.
-                    double fh = Math.Atan((capacity * 0.01)) / (Math.PI / 2);
+                    double fh = Math.Atan((counter * 0.01)) / (Math.PI / 2);
                     // fv runs from 0 at range[0] to 1 at range[1]; with LogScale 2, a mid value of
                     // 0.5 becomes 0.25 and is drawn a quarter of the way up.
                     double fv = ((fitness - fitnessRange[0]) * fitnessMag);
@@ -284,13 +284,13 @@ namespace Galapagos.GUI
 
                     // Compute curve point
                     ++index;
-                    ++capacity;
+                    ++counter;
                     pointF[index].X = (float)fh;
                     pointF[index].Y = (float)fv;
 
                     // Stops this track once the shared counter reaches 1999, which leaves later
                     // tracks no room.
-                    if (capacity >= (MaximumPoints - 1))
+                    if (counter >= (MaximumPoints - 1))
                         break;
                 }
 

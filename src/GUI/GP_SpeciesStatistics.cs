@@ -136,12 +136,12 @@ namespace Galapagos.GUI
         idx1 -= lo;
       }
 
-      int qq = m_statistics.Count - 1;
+      int last = m_statistics.Count - 1;
       int hi = Math.Max(idx0, idx1);
-      if (hi > qq)
+      if (hi > last)
       {
-        idx0 -= (hi - qq);
-        idx1 -= (hi - qq);
+        idx0 -= (hi - last);
+        idx1 -= (hi - last);
       }
 
       if ((m_sel0 == idx0) && (m_sel1 == idx1))
@@ -495,35 +495,35 @@ namespace Galapagos.GUI
           Rectangle stage = m_stages[i];
           Rectangle rec_pop = stage;
 
-          int q0, q1, q2, q3, q4;
-          GP_GUI.SolveStatisticsUI(min, max, m_statistics[i], stage.Top, stage.Bottom, LogScale, out q0, out q1, out q2, out q3, out q4);
+          int y_pop0, y_pop1, y_dev0, y_dev1, y_avrg;
+          GP_GUI.SolveStatisticsUI(min, max, m_statistics[i], stage.Top, stage.Bottom, LogScale, out y_pop0, out y_pop1, out y_dev0, out y_dev1, out y_avrg);
 
-          rec_pop.Y = q1;
-          rec_pop.Height = q0 - q1;
+          rec_pop.Y = y_pop1;
+          rec_pop.Height = y_pop0 - y_pop1;
 
 
           int x1 = stage.X + (stage.Width / 2);
 
           if (i > 0)
           {
-            path_left1.AddLine(left1_prev, new Point(x1, q0));
-            path_left2.AddLine(left2_prev, new Point(x1, q1));
-            path_right1.AddLine(right1_prev, new Point(x1, q2));
-            path_right2.AddLine(right2_prev, new Point(x1, q3));
-            path_average.AddLine(average_prev, new Point(x1, q4));
+            path_left1.AddLine(left1_prev, new Point(x1, y_pop0));
+            path_left2.AddLine(left2_prev, new Point(x1, y_pop1));
+            path_right1.AddLine(right1_prev, new Point(x1, y_dev0));
+            path_right2.AddLine(right2_prev, new Point(x1, y_dev1));
+            path_average.AddLine(average_prev, new Point(x1, y_avrg));
 
             double z = m_statistics[i].MaximumFitness;
             if (z > prev_max)
             {
-              bumps.Add(new Point(x1, q1));
+              bumps.Add(new Point(x1, y_pop1));
             }
             prev_max = z;
           }
-          left1_prev = new Point(x1, q0);
-          left2_prev = new Point(x1, q1);
-          right1_prev = new Point(x1, q2);
-          right2_prev = new Point(x1, q3);
-          average_prev = new Point(x1, q4);
+          left1_prev = new Point(x1, y_pop0);
+          left2_prev = new Point(x1, y_pop1);
+          right1_prev = new Point(x1, y_dev0);
+          right2_prev = new Point(x1, y_dev1);
+          average_prev = new Point(x1, y_avrg);
         }
 
         path_left1.Reverse();

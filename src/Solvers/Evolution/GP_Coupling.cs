@@ -111,14 +111,14 @@ namespace Galapagos.Solvers.Evolution
 
       // Find the size of the
       // population that gets eliminated.
-      int included = Convert.ToInt32(population.Count * 0.01 * (100 - InclusionFactor));
-      included = Math.Min(included, population.Count - 2);
-      included = Math.Max(included, 0);
+      int excluded = Convert.ToInt32(population.Count * 0.01 * (100 - InclusionFactor));
+      excluded = Math.Min(excluded, population.Count - 2);
+      excluded = Math.Max(excluded, 0);
 
       List<GP_Genome> pool = new List<GP_Genome>();
       pool.AddRange(population);
       pool.Sort();
-      pool.RemoveRange(0, included);
+      pool.RemoveRange(0, excluded);
 
       List<GP_Couple> couples = new List<GP_Couple>(amount);
       while (couples.Count < amount)

@@ -180,7 +180,7 @@ namespace Galapagos.Solvers.Evolution
       min = double.MaxValue;
       max = double.MinValue;
 
-      bool test = false;
+      bool found = false;
 
       for (int i = 0; i < this.Count; i++)
       {
@@ -190,10 +190,10 @@ namespace Galapagos.Solvers.Evolution
 
         min = Math.Min(min, val);
         max = Math.Max(max, val);
-        test = true;
+        found = true;
       }
 
-      return test;
+      return found;
     }
 
     /// <summary>

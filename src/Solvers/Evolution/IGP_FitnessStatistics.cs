@@ -15,10 +15,10 @@ namespace Galapagos.Solvers.Evolution
 		/// <summary> Total fitness </summary>
 		double TotalFitness { get; }
 
-		/// <summary> Best fitness in the population </summary>
+		/// <summary> Lowest fitness in the population </summary>
 		double MinimumFitness { get; }
 
-		/// <summary> Worst fitness in the population </summary>
+		/// <summary> Highest fitness in the population </summary>
 		double MaximumFitness { get; }
 
 		/// <summary> Average population fitness </summary>
