@@ -225,7 +225,7 @@ namespace Galapagos.GUI
             double atan20 = Math.Atan(VerticalFrequency) / (Math.PI / 2);
             // Atan(20)/(pi/2) is about 0.968; widening the plot to width/0.968 and anchoring it at
             // the right edge makes a counter value of 2000 land exactly on the original left edge.
-            double gridWScale = ((double)grid.Width) / atan20;
+            double gridWScale = grid.Width / atan20;
 
             // Recenter grid
             grid = Rectangle.FromLTRB(grid.Right - (int)gridWScale, grid.Top, grid.Right, grid.Bottom);
@@ -442,7 +442,7 @@ namespace Galapagos.GUI
         private void PaintGraphLineHorizontal(Graphics G, Rectangle rec, double t, byte alpha)
         {
             // Alpha is between 0 and 255
-            Pen P = new Pen(System.Drawing.Color.FromArgb((int)alpha, SystemColors.ControlText));
+            Pen P = new Pen(System.Drawing.Color.FromArgb(alpha, SystemColors.ControlText));
             // Maps 0 to the bottom and 1 to the top, the same mapping track points get after the
             // exponent.
             int y = (int)(rec.Bottom - (t * rec.Height));

@@ -357,7 +357,6 @@ namespace Galapagos.GUI
                 P.LineJoin = LineJoin.Round;
                 P.StartCap = LineCap.Round;
                 P.EndCap = LineCap.Round;
-                this.CreateGraphics().Dispose();
                 for (int i = Genomes.Count - 1; i >= 0; i--)
                 {
                     GraphicsPath GP = GP_GUI.MultiDimensionalPointGraph(R, Genomes[i]);

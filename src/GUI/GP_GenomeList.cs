@@ -375,8 +375,7 @@ namespace Galapagos.GUI
             // Notice that we can only get key down events
             // in this control when the Selectable style is set.
 
-            Keys KEY = e.KeyCode; // Don't include modifiers.
-            switch (KEY)
+            switch (e.KeyCode) // Don't include modifiers.
             {
                 case Keys.Left:
                 case Keys.Up:

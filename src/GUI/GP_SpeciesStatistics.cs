@@ -493,14 +493,9 @@ namespace Galapagos.GUI
         for (int i = 0; i < m_statistics.Count; i++)
         {
           Rectangle stage = m_stages[i];
-          Rectangle rec_pop = stage;
 
           int y_pop0, y_pop1, y_dev0, y_dev1, y_avrg;
           GP_GUI.SolveStatisticsUI(min, max, m_statistics[i], stage.Top, stage.Bottom, LogScale, out y_pop0, out y_pop1, out y_dev0, out y_dev1, out y_avrg);
-
-          rec_pop.Y = y_pop1;
-          rec_pop.Height = y_pop0 - y_pop1;
-
 
           int x1 = stage.X + (stage.Width / 2);
 

@@ -268,7 +268,7 @@ namespace Galapagos.GUI
 				// Columns within 1 px of the peak are set to full height so a very narrow peak
 				// still reaches h when no column lands exactly on x.
 				if (Math.Abs( i - x ) <= 1) v = h;
-				points[(int)i].X = (float)rec.Left + (float)i;
+				points[(int)i].X = rec.Left + (float)i;
 				points[(int)i].Y = rec.Bottom - (float)v;
 			}
 			return points;
@@ -297,7 +297,7 @@ namespace Galapagos.GUI
 				// Gaussian.
 				double v = 1.0 / Math.PI * Math.Atan( -d / w ) + 0.5;
 				v *= h;
-				points[(int)i].X = (float)rec.Left + (float)i;
+				points[(int)i].X = rec.Left + (float)i;
 				points[(int)i].Y = rec.Bottom - (float)v;
 			}
 			return points;

@@ -60,8 +60,8 @@ namespace Galapagos.Solvers
             
             for (int i = 0; i < Dimensionality; i++)
             {
-                m_min[i] = (double)genome[i].LowerLimit;
-                m_max[i] = (double)genome[i].UpperLimit;
+                m_min[i] = genome[i].LowerLimit;
+                m_max[i] = genome[i].UpperLimit;
             }
         }
 

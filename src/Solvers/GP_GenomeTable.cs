@@ -55,9 +55,8 @@ namespace Galapagos.Solvers
         }
         public bool Contains(GP_Genome genome, bool add)
         {
-            int a = genome.Count;
-            int[] sol = new int[a];
-            for (int i = 0; i < a; i++)
+            int[] sol = new int[genome.Count];
+            for (int i = 0; i < genome.Count; i++)
                 sol[i] = genome[i].Value;
 
             if (m_table.ContainsKey(sol)) return true;

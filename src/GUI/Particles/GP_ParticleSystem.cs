@@ -48,7 +48,7 @@ namespace Galapagos.GUI.Particles
 						if (this.Token.IsCancellationRequested) return;
 
 						// relative iteration
-						double t = 1.0 - (double)k / (double)this.Iterations;
+						double t = 1.0 - (double)k / this.Iterations;
 						// t falls linearly from 1 toward 1/Iterations, shrinking the steps: with
 						// 100 iterations, step 50 uses dampings 0.05 and 0.25.
 						lock (pos) SolveDistribution( pos, con, 0.1 * t, 0.5 * t, Token );
@@ -91,8 +91,7 @@ namespace Galapagos.GUI.Particles
 					// and waits for it.
 					GP_Vector[] copy = new GP_Vector[pos.Length];
 					Array.Copy( pos, copy, pos.Length );
-					try { consumer.Invoke( callback, new object[] { copy } ); }
-					finally { copy = null; }
+					consumer.Invoke( callback, new object[] { copy } );
 				}
 			}
 		}

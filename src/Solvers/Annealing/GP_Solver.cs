@@ -268,7 +268,6 @@ namespace Galapagos.Solvers.Annealing
                 keys[i] = GP_Galapagos.RandomValue();
             }
             Array.Sort<double, int>(keys, indexes);
-            keys = null;
 
             energy = Math.Min(energy, 1.0);
             energy = Math.Max(energy, 1e-32);

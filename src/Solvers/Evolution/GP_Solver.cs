@@ -223,7 +223,7 @@ namespace Galapagos.Solvers.Evolution
 
                 // Also compute a normalised range for the current parameter:
                 int range = genome[parameter].UpperLimit - genome[parameter].LowerLimit;
-                range = (int)((double)range * 0.01);
+                range = (int)(range * 0.01);
                 range = Math.Max(range, 1);
                 range = GP_Galapagos.RandomValue(1, range);
 
